@@ -1,5 +1,3 @@
-using Mantle.Trinkets;
-
 namespace Mantle.Trinkets;
 
 public static class KillGain
