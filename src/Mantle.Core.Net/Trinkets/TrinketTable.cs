@@ -8,7 +8,7 @@ public enum TrinketPreset { Native = 0, Conservative = 1, Custom = 2 }
 
 public sealed class TrinketRow
 {
-    public TrinketRow(string prefabId, float threshold, float duration, float killFraction, IReadOnlyDictionary<string, float>? effects)
+    public TrinketRow(string prefabId, float threshold, float duration, float killFraction, IReadOnlyDictionary<string, float> effects)
     {
         PrefabId = prefabId;
         Threshold = threshold;
