@@ -18,8 +18,8 @@ public class CompatibilityTests
     [Fact]
     public void SlowJoinGivesUpAtTheDeadlineOrTheCeiling()
     {
-        Assert.False(SlowJoinWait.Advance(0f, 30f, 29f, 65536, false).GiveUp);
-        var atDeadline = SlowJoinWait.Advance(0f, 30f, 30f, 65536, false);
+        Assert.False(SlowJoinWait.Advance(0f, 30f, 29f, SlowJoinWait.BacklogBytes, false).GiveUp);
+        var atDeadline = SlowJoinWait.Advance(0f, 30f, 30f, SlowJoinWait.BacklogBytes, false);
         Assert.Equal((30f, false, true), (atDeadline.Deadline, atDeadline.Holding, atDeadline.GiveUp));
         var atCeiling = SlowJoinWait.Advance(0f, 320f, 300f, 70000, true);
         Assert.Equal((false, true), (atCeiling.Holding, atCeiling.GiveUp));
